@@ -51,7 +51,7 @@ public class LightsData
 
 public class AgentController : MonoBehaviour
 {
-    string uri = "https://simulation-server.example";
+    public string uri = "https://simulation-server.example";
 
     CarsData CarsData; //Es atributo y a la vez es el objeto (aunque por convención los objetos son lowercase)
     LightsData lightsData;

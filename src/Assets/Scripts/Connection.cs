@@ -13,6 +13,7 @@ public class Connection : MonoBehaviour
     float timer;
     public float timeToUpdate = 5.0f;
     public float dt;
+    public string url = "https://agents-server.example/mesa";
 
 
     IEnumerator SendData(string data)
@@ -20,7 +21,6 @@ public class Connection : MonoBehaviour
 
         WWWForm form = new WWWForm();
         form.AddField("bundle", "the data");
-        string url = "https://agents-server.example/mesa";
         using (UnityWebRequest www = UnityWebRequest.Post(url, form)) //es como la clase addfield
         {
             byte[] dataToSend = System.Text.Encoding.UTF8.GetBytes(data);
@@ -100,6 +100,11 @@ public class Connection : MonoBehaviour
     {
         timer -= Time.deltaTime;
         dt = 1.0f - (timer / timeToUpdate);
+        if (timer < 0)
+        {
+            timer = timeToUpdate;
+            StartCoroutine(SendData("{}"));
+        }
 
         if (positions.Count > 1)
         {
