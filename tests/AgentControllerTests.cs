@@ -52,11 +52,20 @@ public class AgentControllerTests
     }
 
     [Fact]
-    public void LogsAFailedRequestAndSpawnsNothing()
+    public void LogsAFailedRequestSpawnsNothingAndAsksAgain()
     {
-        // The log holds "Starting...", then what follows it.
-        Play.Run(() => Scene.Agents("http://127.0.0.1:1").timeToUpdate = 0.2f, log => log.Length > 2);
-        Assert.Contains("Connection refused", Play.Log[1]);
-        Assert.Empty(Clones());
+        // The log holds "Starting...", then what follows it; the server comes up only once the start and the next cars and lights have failed.
+        bool up = false;
+        Play.Run(() => Scene.Agents("http://127.0.0.1:8587").timeToUpdate = 0.2f, log =>
+        {
+            if (!up && log.Count(l => l.Contains("Connection refused")) == 3)
+            {
+                Assert.Contains("Connection refused", log[1]);
+                Assert.Empty(Clones());
+                new SimulationServer("127.0.0.1", 8587).Start();
+                up = true;
+            }
+            return Clones().Length > 0;
+        });
     }
 }

@@ -87,6 +87,7 @@ public class AgentController : MonoBehaviour
             if (webRequest.result != UnityWebRequest.Result.Success)
             {
                 Debug.Log(webRequest.error);
+                updated = true; //Aunque falle, el timer vuelve a correr y se pide otra vez
             }
             else
             {
@@ -108,6 +109,7 @@ public class AgentController : MonoBehaviour
             if (webRequest.result != UnityWebRequest.Result.Success)
             {
                 Debug.Log(webRequest.error);
+                updated = true;
             }
 
             else
