@@ -17,10 +17,10 @@ public class Semaforos : MonoBehaviour
     }
     private void Update()
     {
-        ChanceColorLights();
+        ChangeColorLights();
     }
 
-    void ChanceColorLights()
+    void ChangeColorLights()
     {
         if (color == "#FF0000")
         {
