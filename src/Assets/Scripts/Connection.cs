@@ -47,10 +47,10 @@ public class Connection : MonoBehaviour
 
                 string[] dataList = txt.Split(new string[] { "}, {" }, System.StringSplitOptions.None);
 
-                int numCars = dataList.Length - 8; //numero de semaforos
+                int numTrafficLights = dataList.Length - 8; //numero de semaforos
                 List<Vector3> vehiclesPositions = new List<Vector3>(); //cada vector inicializado
 
-                for (int i = 0; i < dataList.Length - numCars; i++)
+                for (int i = 0; i < dataList.Length - numTrafficLights; i++)
                 {
                     dataList[i] = dataList[i].Trim();
                     if (i == 0) 
@@ -62,9 +62,9 @@ public class Connection : MonoBehaviour
                     vehiclesPositions.Add(vehiclePos); //inicializa en 0 en el vector 3 que crea y lo añade a la lista
                 }
 
-                List<string> trafficLightsPositions = new List<string>(); // Se necesita un lista nueva que contiene strings
+                List<string> trafficLightsColors = new List<string>(); // Se necesita un lista nueva que contiene strings
 
-                for (int j = dataList.Length - numCars; j < dataList.Length; j++)
+                for (int j = dataList.Length - numTrafficLights; j < dataList.Length; j++)
                 {
                     dataList[j] = dataList[j].Trim();
                     if (j == dataList.Length - 1)
@@ -73,12 +73,12 @@ public class Connection : MonoBehaviour
                         dataList[j] = "{" + dataList[j] + "}";
 
                     string lightState = dataList[j].Replace("{\"state\": \"", "");
-                    trafficLightsPositions.Add(lightState.Replace("\"}", ""));
+                    trafficLightsColors.Add(lightState.Replace("\"}", ""));
                 }
 
-                for (int i = 0; i < trafficLightsPositions.Count; i++) //Las menciono sólo porque voy a cambiar los colores de los semaforos
+                for (int i = 0; i < trafficLightsColors.Count; i++) //Las menciono sólo porque voy a cambiar los colores de los semaforos
                 {
-                    trafficLights[i].GetComponent<Semaforos>().color = trafficLightsPositions[i];
+                    trafficLights[i].GetComponent<Semaforos>().color = trafficLightsColors[i];
                 }
 
                 List<Vector3> aux = new List<Vector3>(); // Se necesita un vector nuevo que contiene Vector3
